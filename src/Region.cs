@@ -49,7 +49,7 @@ namespace RegionEditor
             this.TransCount = br.ReadInt32();
             this.timestamp = br.ReadInt32();
 
-            for (int i = 16; i < RegionsCount + TransCount; i += 32)
+            for (int i = 0; i < RegionsCount + TransCount; i += 1)
             {
                 int type = br.ReadInt32();
                 // A type tag of 0 marks a region; any other tag is read as a transition.
@@ -58,7 +58,7 @@ namespace RegionEditor
                     reg = new RegionStruct();
                     reg.count = br.ReadInt32();
                     reg.points = new List<Point>(reg.count);
-                    for (int j = 4; j < reg.count; j += 12)
+                    for (int j = 0; j < reg.count; j += 1)
                     {
                         reg.points.Add(new Point(br.ReadSingle(), br.ReadSingle(), br.ReadSingle())); // Read points
                     }
@@ -170,15 +170,14 @@ namespace RegionEditor
                     reg = new RegionStruct();
                     reg.count = int.Parse(pCount[1]);
                     this.reg.points = new List<Point>(this.reg.count);
-                    for (int i = 13; i < int.Parse(pCount[3]); i += 12)
+                    for (int i = 0; i < reg.count; i += 1)
                     {
                         string linePoint = reader.ReadLine();
                         string[] pData = linePoint.Split(new char[] { ' ' });
                         // The separator is swapped before float.Parse, which parses with the
                         // current culture.
                         pData = transReplace(pData, pData.Length);
-                        // Token 0 is ignored, so each point line needs at least four tokens.
-                        reg.points.Add(new Point(float.Parse(pData[1]), float.Parse(pData[2]), float.Parse(pData[3])));
+                        reg.points.Add(new Point(float.Parse(pData[0]), float.Parse(pData[1]), float.Parse(pData[2])));
                     }
                     this.region.Add(reg);
                 }
@@ -187,27 +186,24 @@ namespace RegionEditor
                     string lineIdEnd = reader.ReadLine();
                     string[] idds = lineIdEnd.Split(new char[] { ' ' });
                     tran = new TransStruct();
-                    tran.idEnd = int.Parse(idds[1]);
-                    // The ids are taken from tokens 1, 3 and 5.
-                    tran.idStart = int.Parse(idds[3]);
-                    tran.levelRequired = int.Parse(idds[5]);
+                    tran.idEnd = int.Parse(idds[0]);
+                    tran.idStart = int.Parse(idds[1]);
+                    tran.levelRequired = int.Parse(idds[2]);
 
                     string lineStartPoint = reader.ReadLine();
-                    // Coordinates are taken from the second to fourth pieces after splitting on
-                    // '(' and ','.
-                    string[] sp = lineStartPoint.Split(new char[] { '(', ',' });
+                    string[] sp = lineStartPoint.Split(new char[] { ' ' });
                     sp = transReplace(sp, sp.Length);
-                    tran.startPoint = new Point(float.Parse(sp[1]), float.Parse(sp[2]), float.Parse(sp[3]));
+                    tran.startPoint = new Point(float.Parse(sp[0]), float.Parse(sp[1]), float.Parse(sp[2]));
 
                     string lineSize = reader.ReadLine();
-                    string[] sz = lineSize.Split(new char[] { '(', ',' });
+                    string[] sz = lineSize.Split(new char[] { ' ' });
                     sz = transReplace(sz, sz.Length);
-                    tran.size = new Point(float.Parse(sz[1]), float.Parse(sz[2]), float.Parse(sz[3]));
+                    tran.size = new Point(float.Parse(sz[0]), float.Parse(sz[1]), float.Parse(sz[2]));
 
                     string lineEndPoint = reader.ReadLine();
-                    string[] ep = lineEndPoint.Split(new char[] { '(', ',' });
+                    string[] ep = lineEndPoint.Split(new char[] { ' ' });
                     ep = transReplace(ep, ep.Length);
-                    tran.endPoint = new Point(float.Parse(ep[1]), float.Parse(ep[2]), float.Parse(ep[3]));
+                    tran.endPoint = new Point(float.Parse(ep[0]), float.Parse(ep[1]), float.Parse(ep[2]));
                     this.trans.Add(tran);
                 }
             }while(!reader.EndOfStream);

@@ -64,6 +64,7 @@ namespace RegionEditor
                     this.sliOfsetList.Add(offdef);
                 }
             }
+            file.Close();
         }
 
         //opn sev
@@ -117,9 +118,10 @@ namespace RegionEditor
         //Selectionchanged
         private void Regions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Clearing the list raises SelectionChanged with -1; the guard skips the refresh in
-            // that case.
+            // Clearing the list raises SelectionChanged with -1; the points of the lost selection
+            // are cleared then.
             if(regionsList.SelectedIndex != -1){ this.Update(0); }
+            else { pointsList.Items.Clear(); }
         }
 
         //Points SelectionChanged
@@ -131,13 +133,17 @@ namespace RegionEditor
         //Add Region
         private void Region_Add_Click(object sender, RoutedEventArgs e)
         {        
-            RegionStruct temo = new RegionStruct();
-            // A new region starts with one placeholder point at 0.1 on each axis.
-            temo.count = 1;
-            temo.points = new List<Point>(temo.count);
-            temo.points.Add(new Point(0.1f, 0.1f, 0.1f));
-            Reg.region.Add(temo);
-            this.Update(4);
+            // Needs an opened region file.
+            if (Reg != null)
+            {
+                RegionStruct temo = new RegionStruct();
+                // A new region starts with one placeholder point at 0.1 on each axis.
+                temo.count = 1;
+                temo.points = new List<Point>(temo.count);
+                temo.points.Add(new Point(0.1f, 0.1f, 0.1f));
+                Reg.region.Add(temo);
+                this.Update(4);
+            }
         }
 
         //Add Region by master
@@ -147,7 +153,7 @@ namespace RegionEditor
             try
             {
 
-                if (mapBox.SelectedIndex != -1)
+                if (mapBox.SelectedIndex != -1 && Reg != null)
                 {
                     progressRing.IsActive = true;
                     // The main window stays disabled, with the ring spinning, while MapMaster runs
@@ -166,8 +172,11 @@ namespace RegionEditor
         private void Points_Add_Click(object sender, RoutedEventArgs e)
         {
             // Needs a selected region, as in the other point handlers.
-            Reg.region[regionsList.SelectedIndex].points.Add(new Point(0.1f, 0.1f, 0.1f));
-            this.Update(0);
+            if (regionsList.SelectedIndex != -1)
+            {
+                Reg.region[regionsList.SelectedIndex].points.Add(new Point(0.1f, 0.1f, 0.1f));
+                this.Update(0);
+            }
         }
 
         //delete point
@@ -204,31 +213,39 @@ namespace RegionEditor
             {            
                 RegionStruct t1 = Reg.region[regionsList.SelectedIndex];
                 // float.Parse uses the current culture, so the decimal separator must match it.
-                // Text that is empty or not a number throws.
-                t1.points[pointsList.SelectedIndex] = new Point(float.Parse(pointXBox.Text), float.Parse(pointYBox.Text), float.Parse(pointZBox.Text));
+                // Text that is empty or not a number puts the stored point back in the boxes.
+                try
+                {
+                    t1.points[pointsList.SelectedIndex] = new Point(float.Parse(pointXBox.Text), float.Parse(pointYBox.Text), float.Parse(pointZBox.Text));
+                }
+                catch (FormatException) { Update(1); }
+                catch (OverflowException) { Update(1); }
             }
         }
 
         //Show Map
         private void RegionsShowMap_Click(object sender, RoutedEventArgs e)
         {
-            // Needs a selected region; SelectedIndex -1 makes the indexer throw.
-            RegionStruct t1 = Reg.region[regionsList.SelectedIndex];
-
-            if (t1.points.Count > 0)
+            // Needs a selected region.
+            if (regionsList.SelectedIndex != -1)
             {
-                if (mapBox.SelectedIndex != -1)
-                {
-                    System.Drawing.Point[] arrays = new System.Drawing.Point[Reg.region[regionsList.SelectedIndex].points.Count];
+                RegionStruct t1 = Reg.region[regionsList.SelectedIndex];
 
-                    for (int i = 0; i < Reg.region[regionsList.SelectedIndex].points.Count; i++)
+                if (t1.points.Count > 0)
+                {
+                    if (mapBox.SelectedIndex != -1)
                     {
-                        // The map is drawn on the x/z plane and y is dropped. Math.Round rounds
-                        // halves to even, so 2.5 becomes 2 and 3.5 becomes 4.
-                        arrays[i] = new System.Drawing.Point(Convert.ToInt32(Math.Round(Reg.region[regionsList.SelectedIndex].points[i].x)), Convert.ToInt32(Math.Round(Reg.region[regionsList.SelectedIndex].points[i].z)));
+                        System.Drawing.Point[] arrays = new System.Drawing.Point[Reg.region[regionsList.SelectedIndex].points.Count];
+
+                        for (int i = 0; i < Reg.region[regionsList.SelectedIndex].points.Count; i++)
+                        {
+                            // The map is drawn on the x/z plane and y is dropped. Math.Round rounds
+                            // halves to even, so 2.5 becomes 2 and 3.5 becomes 4.
+                            arrays[i] = new System.Drawing.Point(Convert.ToInt32(Math.Round(Reg.region[regionsList.SelectedIndex].points[i].x)), Convert.ToInt32(Math.Round(Reg.region[regionsList.SelectedIndex].points[i].z)));
+                        }
+                        Maps maps_form = new Maps(mapBox.SelectedItem.ToString(), arrays, Reg.region[regionsList.SelectedIndex].points.Count);
+                        maps_form.Show();
                     }
-                    Maps maps_form = new Maps(mapBox.SelectedItem.ToString(), arrays, Reg.region[regionsList.SelectedIndex].points.Count);
-                    maps_form.Show();
                 }
             }
         }
@@ -236,15 +253,19 @@ namespace RegionEditor
         //Add TP Item
         private void TP_Add_Click(object sender, RoutedEventArgs e)
         {
-            TransStruct temt = new TransStruct();
-            temt.idStart = 0;
-            temt.idEnd = 0;
-            temt.levelRequired = 0;
-            temt.startPoint = new Point(0.1f, 0.1f, 0.1f);
-            temt.size = new Point(0.1f, 0.1f, 0.1f);
-            temt.endPoint = new Point(0.1f, 0.1f, 0.1f);
-            Reg.trans.Add(temt);
-            Update(6);
+            // Needs an opened region file.
+            if (Reg != null)
+            {
+                TransStruct temt = new TransStruct();
+                temt.idStart = 0;
+                temt.idEnd = 0;
+                temt.levelRequired = 0;
+                temt.startPoint = new Point(0.1f, 0.1f, 0.1f);
+                temt.size = new Point(0.1f, 0.1f, 0.1f);
+                temt.endPoint = new Point(0.1f, 0.1f, 0.1f);
+                Reg.trans.Add(temt);
+                Update(6);
+            }
         }
 
         //Del TP Item
@@ -304,15 +325,20 @@ namespace RegionEditor
             if(transList.SelectedIndex != -1)
             {
                 // The whole record is rebuilt from all twelve boxes whenever any one of them loses
-                // focus, so every box must hold a parseable number.
-                TransStruct tmpTr = new TransStruct();
-                tmpTr.idStart = int.Parse(idStartBox.Text);
-                tmpTr.idEnd = int.Parse(idEndBox.Text);
-                tmpTr.levelRequired = int.Parse(levelBox.Text);
-                tmpTr.startPoint = new Point(float.Parse(startXBox.Text), float.Parse(startYBox.Text), float.Parse(startZBox.Text));
-                tmpTr.size = new Point(float.Parse(sizeXBox.Text), float.Parse(sizeYBox.Text), float.Parse(sizeZBox.Text));
-                tmpTr.endPoint = new Point(float.Parse(endXBox.Text), float.Parse(endYBox.Text), float.Parse(endZBox.Text));
-                Reg.trans[transList.SelectedIndex] = tmpTr;
+                // focus; a box that holds no number puts the stored record back in the boxes.
+                try
+                {
+                    TransStruct tmpTr = new TransStruct();
+                    tmpTr.idStart = int.Parse(idStartBox.Text);
+                    tmpTr.idEnd = int.Parse(idEndBox.Text);
+                    tmpTr.levelRequired = int.Parse(levelBox.Text);
+                    tmpTr.startPoint = new Point(float.Parse(startXBox.Text), float.Parse(startYBox.Text), float.Parse(startZBox.Text));
+                    tmpTr.size = new Point(float.Parse(sizeXBox.Text), float.Parse(sizeYBox.Text), float.Parse(sizeZBox.Text));
+                    tmpTr.endPoint = new Point(float.Parse(endXBox.Text), float.Parse(endYBox.Text), float.Parse(endZBox.Text));
+                    Reg.trans[transList.SelectedIndex] = tmpTr;
+                }
+                catch (FormatException) { Update(2); }
+                catch (OverflowException) { Update(2); }
             }
         }
 

@@ -230,7 +230,7 @@ namespace RegionEditor
                 for (int j = 0; j < Reg.region[i].points.Count; j++)
                 {
                     // write points
-                    stream.WriteLine(transReplace(Reg.region[i].points[j].x.ToString(ValueStrings.NumberFormat) + " " + Reg.region[i].points[j].y.ToString(ValueStrings.NumberFormat) + " " + Reg.region[i].points[j].z.ToString(ValueStrings.NumberFormat)));
+                    stream.WriteLine(transReplaceBack(Reg.region[i].points[j].x.ToString(ValueStrings.NumberFormat) + " " + Reg.region[i].points[j].y.ToString(ValueStrings.NumberFormat) + " " + Reg.region[i].points[j].z.ToString(ValueStrings.NumberFormat)));
                 }
             }
 
@@ -241,11 +241,11 @@ namespace RegionEditor
 
                 stream.WriteLine(Reg.trans[i].idEnd + " " + Reg.trans[i].idStart + " " + Reg.trans[i].levelRequired);
 
-                stream.WriteLine(transReplace(Reg.trans[i].startPoint.x.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].startPoint.y.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].startPoint.z.ToString(ValueStrings.NumberFormat)));
+                stream.WriteLine(transReplaceBack(Reg.trans[i].startPoint.x.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].startPoint.y.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].startPoint.z.ToString(ValueStrings.NumberFormat)));
 
-                stream.WriteLine(transReplace(Reg.trans[i].size.x.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].size.y.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].size.z.ToString(ValueStrings.NumberFormat)));
+                stream.WriteLine(transReplaceBack(Reg.trans[i].size.x.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].size.y.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].size.z.ToString(ValueStrings.NumberFormat)));
 
-                stream.WriteLine(transReplace(Reg.trans[i].endPoint.x.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].endPoint.y.ToString(ValueStrings.NumberFormat)) + " " + transReplace(Reg.trans[i].endPoint.z.ToString(ValueStrings.NumberFormat)));
+                stream.WriteLine(transReplaceBack(Reg.trans[i].endPoint.x.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].endPoint.y.ToString(ValueStrings.NumberFormat)) + " " + transReplaceBack(Reg.trans[i].endPoint.z.ToString(ValueStrings.NumberFormat)));
             }
 
             stream.Close();
@@ -276,17 +276,14 @@ namespace RegionEditor
             return arr;
         }
 
-        /// <summary>
-        /// This does the opposite swap of the array overload with the same name.
-        /// </summary>
         public string transReplace(string input)
         {
-            return input.Replace(ValueStrings.ValueNum, ValueStrings.ValueStr);
+            return input.Replace(ValueStrings.ValueStr, ValueStrings.ValueNum);
         }
 
         public string transReplaceBack(string input)
         {
-            return input.Replace(ValueStrings.ValueStr, ValueStrings.ValueNum);
+            return input.Replace(ValueStrings.ValueNum, ValueStrings.ValueStr);
         }
     }
 }

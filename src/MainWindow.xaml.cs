@@ -404,7 +404,7 @@ namespace RegionEditor
         private void Fail(Exception ex1)
         {
             //Message Box for unexpected Errors
-            MessageBoxResult result = MessageBox.Show(ex1.Message + "\r\n" + ex1.Source + "\r\n" + ex1.StackTrace + "\r\nThe program will quit after this warning.");
+            MessageBox.Show(ex1.Message + "\r\n" + ex1.Source + "\r\n" + ex1.StackTrace + "\r\nThe program will quit after this warning.");
             // Closing the main window ends the program after any failure in a guarded handler.
             this.Close();
         }
@@ -424,7 +424,7 @@ namespace RegionEditor
                 {
                     // Items show 1-based numbers, but the item position equals the index into
                     // points.
-                    Int32 idx = pointsList.Items.Add(i + 1);
+                    pointsList.Items.Add(i + 1);
                 }
             }
 
@@ -459,7 +459,7 @@ namespace RegionEditor
                 regionsList.Items.Clear();
                 for (int i = 0; i < Reg.region.Count; i += 1)
                 {
-                    Int32 idx = regionsList.Items.Add(i + 1);
+                    regionsList.Items.Add(i + 1);
                 }
             }
 
@@ -469,7 +469,7 @@ namespace RegionEditor
                 transList.Items.Clear();
                 for (int i = 0; i < Reg.trans.Count; i += 1)
                 {
-                    Int32 idx = transList.Items.Add(i + 1);
+                    transList.Items.Add(i + 1);
                 }
             }
         }

@@ -147,7 +147,7 @@ namespace RegionEditor
             StreamReader reader = new StreamReader(new FileStream(this.filePath, FileMode.Open, FileAccess.Read), Encoding.Unicode);
             // The first line is a format header and is discarded; writeRegionClt writes it as
             // "version 2".
-            string header = reader.ReadLine();
+            reader.ReadLine();
 
             do
             {
@@ -164,7 +164,7 @@ namespace RegionEditor
                 {
                     // Skips the line after the region marker, which the writer emits as
                     // "#linePoints".
-                    string skip = reader.ReadLine();
+                    reader.ReadLine();
                     string linePointCount = reader.ReadLine();
                     string[] pCount = linePointCount.Split(new char[] { ' ' });
                     reg = new RegionStruct();
